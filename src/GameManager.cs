@@ -210,7 +210,7 @@ public class GameManager : MonoBehaviour
 
         }
 
-        // Freezes time-scaled movement. RestartLevel sets it back to 1 before loading.
+        // Freezes time-scaled movement. RestartLevel and ReturnToMainMenu set it back to 1 before loading.
         Time.timeScale = 0f;
     }
 
@@ -223,6 +223,7 @@ public class GameManager : MonoBehaviour
 
     public void ReturnToMainMenu()
     {
+        Time.timeScale = 1f;
         SceneManager.LoadScene(0);
     }
 }

@@ -28,6 +28,6 @@ public class Menus : MonoBehaviour {
     }
     public void MakeFullScreen()
     {
-      
+        Screen.fullScreen = true;
     }
 }
