@@ -13,11 +13,11 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public const float frameTime = 1 / 60f;
-    public const int trampolineLayer = 8;
+    const float frameTime = 1 / 60f;
+    const int trampolineLayer = 8;
 
     // The open scene's buttons by name, and the objects that the printout shows.
-    public static Dictionary<string, Action> buttons = new Dictionary<string, Action>();
+    static Dictionary<string, Action> buttons = new Dictionary<string, Action>();
     public static Transform title;
     public static PlayerController[] players;
     public static Text[] scores;
