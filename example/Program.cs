@@ -94,7 +94,8 @@ public static class Program
     {
         Input.mousePosition = new Vector3(x, y, 0);
         Input.mouseClicked = true;
-        lastClick = Camera.main.ScreenPointToRay(Input.mousePosition).origin - new Vector3(0, 20, 0);
+        Vector3 above = Camera.main.ScreenPointToRay(Input.mousePosition).origin;
+        lastClick = new Vector3(above.x, 0, above.z);
         Run(1);
     }
 

@@ -260,7 +260,8 @@ namespace UnityEngine
                 }
                 if (t.rate < 0)
                     timers.Remove(t);
-                t.due += t.rate;
+                else
+                    t.due += t.rate;
                 Call(t.owner, t.method);
             }
             Input.mouseClicked = false;
