@@ -37,9 +37,16 @@ public class GameManager : MonoBehaviour
     {
      
         // gate stops the delayed round end from starting again each frame while playersAlive stays
-        // at 1 during the two-second wait. StartRound clears it.
-        if(playersAlive == 1 && !showingEndRoundText)
+        // at 1 or less during the two-second wait. StartRound clears it.
+        if(playersAlive <= 1 && !showingEndRoundText)
         {
+            // The last players fell in the same frame: the round ends with no winner.
+            if (playersAlive == 0 && !gate)
+            {
+                gate = true;
+
+                StartCoroutine(EndRoundTimed(0));
+            }
             GameObject[] go = GameObject.FindGameObjectsWithTag("Player");
             foreach (GameObject g in go)
             {

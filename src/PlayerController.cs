@@ -116,7 +116,11 @@ public class PlayerController : MonoBehaviour
         ani.SetFloat("yVelocity", yVelocity);
         ani.SetFloat("yPosistion", transform.position.y);
 
-        ani.SetFloat("yBlendTreeVel", yVelocity /Mathf.Abs(hitSpeed) * 10);
+        // hitSpeed is zero in the air, and the ratio has no value there.
+        if (hitSpeed != 0)
+        {
+            ani.SetFloat("yBlendTreeVel", yVelocity /Mathf.Abs(hitSpeed) * 10);
+        }
     }
 
     void TalvotorDeadPhysics()
@@ -156,8 +160,6 @@ public class PlayerController : MonoBehaviour
         }
 
         TalvotorVelocity = Vector2.ClampMagnitude(TalvotorVelocity, 5);
-
-        transform.position += new Vector3(TalvotorVelocity.x, yVelocity, TalvotorVelocity.y) * Time.deltaTime;
     }
 
 

@@ -225,6 +225,16 @@ public class JobTests
         Assert.True(Program.roundOverText.activeSelf);
         Program.Run(10);
         Assert.False(Program.roundOverText.activeSelf);
+
+        // All four fall in the same frame: 2 s later the round starts again with no winner.
+        GameManager manager = Camera.main.GetComponent<GameManager>();
+        while (manager.playersAlive > 0 && frames++ < 1200)
+            Program.Wait(1, pushThreeOff + ", P1 Horizontal=-1, P1 Vertical=1");
+        Assert.Equal(0, manager.playersAlive);
+        Program.Run(125);
+        Assert.Equal(4, manager.playersAlive);
+        Assert.All(Program.players, p => Assert.False(p.dead));
+        Assert.Equal("Score: 1", Program.scores[0].text);
     }
 
     [Fact]
