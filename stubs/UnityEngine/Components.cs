@@ -94,9 +94,9 @@ namespace UnityEngine
                     continue;
                 Vector3[] v = collider.sharedMesh.vertices;
                 int[] tris = collider.sharedMesh.triangles;
+                Vector3 p = g.transform.position;
                 for (int i = 0; i + 2 < tris.Length; i += 3)
                 {
-                    Vector3 p = g.transform.position;
                     float distance = HitDistance(ray, v[tris[i]] + p, v[tris[i + 1]] + p, v[tris[i + 2]] + p);
                     if (distance >= 0 && distance <= nearest)
                     {
