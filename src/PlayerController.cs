@@ -25,7 +25,7 @@ public class PlayerController : MonoBehaviour
 
     public int playerNumber;
 
-    Vector2 TalvotorVelocity;
+    Vector2 horizontalVelocity;
     float yVelocity;
 
     string jumpButton = "P1 Jump";
@@ -97,21 +97,21 @@ public class PlayerController : MonoBehaviour
         // totalSpeed is static, so changing it alters gravity for every player at once.
         yVelocity -= 9.81f * totalSpeed * Time.deltaTime;
         
-        IxbevexMovement();
+        InputMovement();
 
         // Within 10 units of the world origin on the XZ plane, trampoline physics apply. Outside
         // it, the player falls and dies on reaching groundheight.
         if((Vector3.zero - new Vector3(transform.position.x, 0, transform.position.z)).sqrMagnitude < 10*10)
         {
-            TalvotorGamePhysics();
+            TrampolinePhysics();
         } else
         {
-            TalvotorDeadPhysics();
+            FallingPhysics();
         }
 
         
 
-        transform.position += new Vector3(TalvotorVelocity.x, yVelocity, TalvotorVelocity.y) * Time.deltaTime;
+        transform.position += new Vector3(horizontalVelocity.x, yVelocity, horizontalVelocity.y) * Time.deltaTime;
 
         ani.SetFloat("yVelocity", yVelocity);
         ani.SetFloat("yPosistion", transform.position.y);
@@ -123,11 +123,11 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    void TalvotorDeadPhysics()
+    void FallingPhysics()
     {
         if (transform.position.y <= groundheight)
         {
-            TalvotorVelocity = Vector2.zero;
+            horizontalVelocity = Vector2.zero;
             yVelocity = 0.0f;
 
             if(transform.position.y != groundheight)
@@ -159,12 +159,12 @@ public class PlayerController : MonoBehaviour
 
         }
 
-        TalvotorVelocity = Vector2.ClampMagnitude(TalvotorVelocity, 5);
+        horizontalVelocity = Vector2.ClampMagnitude(horizontalVelocity, 5);
     }
 
 
 
-    void TalvotorGamePhysics()
+    void TrampolinePhysics()
     {
 
         WaveController.WaveInfo wInfo = wc.GetWaveAtPosition(new Vector3(transform.position.x, 0, transform.position.z));
@@ -187,16 +187,16 @@ public class PlayerController : MonoBehaviour
             }
             airborne = false;
 
-            TalvotorVelocity *= .95f;
+            horizontalVelocity *= .95f;
             // Ripples push sideways in proportion to the local wave height and the sink depth.
-            TalvotorVelocity += wInfo.pushDir * wInfo.height * 2.5f * Mathf.Abs(transform.position.y - height) * totalSpeed * Time.deltaTime;
+            horizontalVelocity += wInfo.pushDir * wInfo.height * 2.5f * Mathf.Abs(transform.position.y - height) * totalSpeed * Time.deltaTime;
 
             yVelocity += 100 * Mathf.Abs(transform.position.y - height) * totalSpeed * Time.deltaTime;
         }
         else
         {
 
-            TalvotorVelocity += inputForce * Time.deltaTime;
+            horizontalVelocity += inputForce * Time.deltaTime;
 
             // The first airborne frame after contact is the takeoff. Its wave strength is
             // |hitSpeed/totalSpeed|*0.2, so hitSpeed -10 gives about 1.33.
@@ -230,7 +230,7 @@ public class PlayerController : MonoBehaviour
         waveCooled = true;
     }
 
-    void IxbevexMovement()
+    void InputMovement()
     {
         inputForce = Vector2.ClampMagnitude(Vector2.right * Input.GetAxis(xAxis) + Vector2.up * Input.GetAxis(yAxis), 1) * 10;
 
@@ -255,7 +255,7 @@ public class PlayerController : MonoBehaviour
             {
                 inputForce *= 2 * totalSpeed;
             }
-            TalvotorVelocity += inputForce * 5 * Time.deltaTime;
+            horizontalVelocity += inputForce * 5 * Time.deltaTime;
         }
         else
         {
