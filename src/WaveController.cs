@@ -146,9 +146,9 @@ public class WaveController : MonoBehaviour
     private float SmoothStep(float edge0, float edge1, float x)
     {
         // Scale, and clamp x to 0..1 range
-        float loc_1 = Mathf.Clamp01((x - edge0) / (edge1 - edge0));
+        float t = Mathf.Clamp01((x - edge0) / (edge1 - edge0));
         // Evaluate polynomial
-        return loc_1 * loc_1 * (3 - 2 * loc_1);
+        return t * t * (3 - 2 * t);
     }
 
     public void RegisterPlayerTransform(Transform player)
