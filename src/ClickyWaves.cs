@@ -26,7 +26,6 @@ public class ClickyWaves : MonoBehaviour
             // strength 1, matching the wave made at Start.
             if(Physics.Raycast(ray, out hit, float.MaxValue, trampLayer))
             {
-                WaveController.WaveInfo waveHeight = wc.GetWaveAtPosition(hit.point);
                 wc.MakeWave(hit.point, 1);
             }
         }

@@ -196,13 +196,6 @@ public class GameManager : MonoBehaviour
     void EndGame(int winningPlayer)
     {
         // Game Over
-        List<int> loserList = new List<int>();
-        loserList.Add(1);
-        loserList.Add(2);
-        loserList.Add(3);
-        loserList.Add(4);
-        loserList.Remove(winningPlayer);
-
         gameOverPanel.SetActive(true);
         Text[] texts = gameOverPanel.GetComponentsInChildren<Text>();
 
@@ -212,7 +205,7 @@ public class GameManager : MonoBehaviour
             // the marker is gone, so later calls change nothing.
             if (text.text.Contains("[X]"))
             {
-                text.text = text.text.Replace("[X]", characterNames[winningPlayer - 1].ToString());
+                text.text = text.text.Replace("[X]", characterNames[winningPlayer - 1]);
             }
 
         }

@@ -171,7 +171,6 @@ public class PlayerController : MonoBehaviour
 
         // Contact happens 1.5 units above the sampled wave height.
         float height = wInfo.height + 1.5f;
-        Vector3 normal = wInfo.normal;
 
         // Below the surface, an upward spring grows with depth. At 0.2 deep with totalSpeed 1.5,
         // it adds 30 per second.
