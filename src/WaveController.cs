@@ -215,19 +215,19 @@ public class WaveController : MonoBehaviour
     /// </summary>
     int GetNewWaveIndex()
     {
-        int newestWave = 0;
-        float newestTime = float.MinValue;
+        int oldestWave = 0;
+        float oldestAge = float.MinValue;
         for (int i = 0; i < waves.Length; i++)
         {
             if (waves[i].z > 1)
                 return i;
-            else if (waves[i].z > newestTime)
+            else if (waves[i].z > oldestAge)
             {
-                newestWave = i;
-                newestTime = waves[i].z;
+                oldestWave = i;
+                oldestAge = waves[i].z;
             }
         }
         
-        return newestWave;
+        return oldestWave;
     }
 }
