@@ -9,13 +9,13 @@ using Xunit;
 // The engine's state is static, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of shared/JOBS.md, played through the example's scenes and the frame loop.
-public class JobTests
+// What the scripts do, played through the example's scenes and the frame loop.
+public class GameTests
 {
     const string pushThreeOff = "P2 Horizontal=1, P2 Vertical=1, P3 Horizontal=-1, P3 Vertical=-1, P4 Horizontal=1, P4 Vertical=-1";
     StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Time.timeScale = 1;
         Screen.fullScreen = false;
